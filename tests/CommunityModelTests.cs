@@ -15,10 +15,11 @@ namespace FlowCheckMac_Net4.Tests
 
         private static string FlowMeterScript()
         {
+            string script = Path.Combine("stubs", "FlowMeter", "flowmeter.sh");
             DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "stubs", "FlowMeter", "flowmeter.sh")))
+            while (!File.Exists(Path.Combine(dir.FullName, script)))
                 dir = dir.Parent;
-            return Path.Combine(dir.FullName, "stubs", "FlowMeter", "flowmeter.sh");
+            return Path.Combine(dir.FullName, script);
         }
 
         private static bool WaitFor(Func<bool> condition, int seconds)
@@ -37,8 +38,9 @@ namespace FlowCheckMac_Net4.Tests
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             string port = Path.Combine(dir, "port");
-            File.WriteAllText(Path.Combine(dir, "printout.txt"), Printout);
-            Process meter = Process.Start(new ProcessStartInfo(FlowMeterScript(), port + " " + Path.Combine(dir, "printout.txt")) { UseShellExecute = false });
+            string printout = Path.Combine(dir, "printout.txt");
+            File.WriteAllText(printout, Printout);
+            Process meter = Process.Start(new ProcessStartInfo(FlowMeterScript(), port + " " + printout) { UseShellExecute = false });
             try
             {
                 Assert.True(WaitFor(() => File.Exists(port), 5), "the stand-in meter made no port");

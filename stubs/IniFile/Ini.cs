@@ -86,11 +86,7 @@ namespace IniFile
         /// </summary>
         public Value this[string key]
         {
-            get
-            {
-                Property property = Find(key);
-                return property == null ? new Value(null) : new Value(property.Value);
-            }
+            get { return new Value(Find(key)?.Value); }
             set
             {
                 Property property = Find(key);
