@@ -575,11 +575,11 @@ namespace FlowCheckMac_Net4
                         {
                             try
                             {
-                                // If either block of the pair is empty, both are skipped together
-                                // so the pairing stays aligned.
-                                if (string.IsNullOrEmpty(Global.FillTableContent[i]) || string.IsNullOrEmpty(Global.FillTableContent[i + 1]))
+                                // An empty piece is skipped alone, so the block next to it is
+                                // still parsed.
+                                if (string.IsNullOrEmpty(Global.FillTableContent[i]))
                                 {
-                                    i += 2;
+                                    i++;
                                     continue;
                                 }
                                 string[] aRs = Global.FillTableContent[i].Split(new string[] { splitStrSub }, StringSplitOptions.None);
@@ -701,8 +701,8 @@ namespace FlowCheckMac_Net4
                                         {
                                             model.NegativeCumulant = strtemp.Substring(5, strtemp.Length - 5);
                                         }
-                                        // Here a line with UP or DN is taken as signal quality.
-                                        // The paired path below checks only UP.
+                                        // A line with UP or DN is taken as signal quality, here
+                                        // and in the paired path below.
                                         if (strtemp.IndexOf("UP") != -1 || strtemp.IndexOf("DN") != -1)//信号质量
                                         {
                                             model.SignalQuality = strtemp;
@@ -810,7 +810,7 @@ namespace FlowCheckMac_Net4
                                     {
                                         model.NegativeCumulant = strtemp.Substring(5, strtemp.Length - 5);
                                     }
-                                    if (strtemp.IndexOf("UP") != -1)//信号质量
+                                    if (strtemp.IndexOf("UP") != -1 || strtemp.IndexOf("DN") != -1)//信号质量
                                     {
                                         model.SignalQuality = strtemp;
                                     }
@@ -1031,15 +1031,15 @@ namespace FlowCheckMac_Net4
             // Langs[25] means open. Changing either text changes this toggle.
             if ((string)(e.Source as Button).Content == Global.LangsModel.Langs[5].Title)
             {
-                (e.Source as Button).Content = (string)Global.LangsModel.Langs[25].Title;
                 // Leftover buffered text is dropped before reopening, so old bytes do not join the
                 // new session.
                 Global.stringBuffer.Clear();
                 IsOpen = _community.Start(_comName, BaudRate, _pt, DataBits, _sbs);
-                // Settings are saved only after a successful open, so a failed try keeps the last
-                // working values. The caption changes even when opening fails.
+                // The caption changes and the settings are saved only after a successful open, so a
+                // failed try keeps the closed caption and the last working values.
                 if (IsOpen)
                 {
+                    (e.Source as Button).Content = (string)Global.LangsModel.Langs[25].Title;
                     INIOperator.WriteIniValue(_inisPath + "Set.ini", "COM", "Name", _comName);
                     INIOperator.WriteIniValue(_inisPath + "Set.ini", "COM", "BaudRate", BaudRate.ToString());
                     INIOperator.WriteIniValue(_inisPath + "Set.ini", "COM", "Parity", _pt.ToString());

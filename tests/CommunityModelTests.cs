@@ -22,6 +22,17 @@ namespace FlowCheckMac_Net4.Tests
             return Path.Combine(dir.FullName, script);
         }
 
+        /// <summary>The stand-in meter, printing Printout at the port in dir.</summary>
+        private static Process StartMeter(string dir, string port)
+        {
+            string printout = Path.Combine(dir, "printout.txt");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(printout, Printout);
+            Process meter = Process.Start(new ProcessStartInfo(FlowMeterScript(), port + " " + printout) { UseShellExecute = false });
+            Assert.True(WaitFor(() => File.Exists(port), 5), "the stand-in meter made no port");
+            return meter;
+        }
+
         private static bool WaitFor(Func<bool> condition, int seconds)
         {
             for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(100))
@@ -36,14 +47,10 @@ namespace FlowCheckMac_Net4.Tests
         public void ReceivesTheMetersPrintoutAndSavesIt()
         {
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
             string port = Path.Combine(dir, "port");
-            string printout = Path.Combine(dir, "printout.txt");
-            File.WriteAllText(printout, Printout);
-            Process meter = Process.Start(new ProcessStartInfo(FlowMeterScript(), port + " " + printout) { UseShellExecute = false });
+            Process meter = StartMeter(dir, port);
             try
             {
-                Assert.True(WaitFor(() => File.Exists(port), 5), "the stand-in meter made no port");
                 string[] binsBefore = Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.bin");
                 lock (Global.LockObj)
                     Global.OriginContentString = "";
@@ -63,6 +70,38 @@ namespace FlowCheckMac_Net4.Tests
             finally
             {
                 meter.Kill();
+                meter.WaitForExit();
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void MeterUnpluggedWhileOpenClosesAndOpensAgain()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string port = Path.Combine(dir, "port");
+            Process meter = StartMeter(dir, port);
+            try
+            {
+                CommunityModel community = new CommunityModel();
+                Assert.True(community.Start(port, 9600, Parity.None, 8, StopBits.One));
+                meter.Kill();
+                meter.WaitForExit();
+                // Killed, socat leaves its link behind; an unplugged device leaves nothing.
+                File.Delete(port);
+                // The receive loop ends on the read error within a poll or two.
+                Thread.Sleep(1000);
+                community.Close();
+
+                // Plugged in again, the same model opens the port once more.
+                meter = StartMeter(dir, port);
+                Assert.True(community.Start(port, 9600, Parity.None, 8, StopBits.One));
+                community.Close();
+            }
+            finally
+            {
+                if (!meter.HasExited)
+                    meter.Kill();
                 meter.WaitForExit();
                 Directory.Delete(dir, true);
             }

@@ -89,23 +89,26 @@ namespace FlowCheckMac_Net4.Models
                                 if (recvString.IndexOf((char)26) != -1)//接收到结束符
                                 {
                                     Global.IsBuffering = false;
+                                    // Text after the last marker is the start of the next
+                                    // message; it stays in the buffer.
+                                    string nextString = recvString.Substring(recvString.LastIndexOf((char)26) + 1);
                                     // The lock guards OriginContentString and the file write
                                     // against readers using Global.LockObj.
                                     lock (Global.LockObj)
                                     {
-                                        // TrimEnd removes only trailing marker characters; a
-                                        // marker in the middle of the text stays in the saved
-                                        // string.
-                                        recvString=recvString.TrimEnd((char)26);
+                                        // TrimEnd removes the marker characters at the end of
+                                        // the published text; a marker in the middle of it stays
+                                        // in the saved string.
+                                        recvString = recvString.Substring(0, recvString.Length - nextString.Length).TrimEnd((char)26);
                                         Global.OriginContentString = recvString;
                                         // The millisecond timestamp in the file name keeps
                                         // messages from overwriting each other, e.g.
                                         // 20240101120000123.bin.
                                         File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".bin", recvString);
                                     }
-                                    // Clearing after publishing means the next message starts from
-                                    // an empty buffer.
-                                    Global.stringBuffer.Clear();
+                                    // After publishing, the buffer holds only what followed the
+                                    // last marker, so the next message keeps its beginning.
+                                    Global.stringBuffer.Clear().Append(nextString);
                                 }
                             }
                             // Idle polling interval of 200 ms while nothing is arriving.
@@ -169,6 +172,10 @@ namespace FlowCheckMac_Net4.Models
                             // string still ends with the marker.
                             if (recvString.IndexOf((char)26) != -1)//接收到结束符
                             {
+                                // Text after the last marker is the start of the next message;
+                                // it stays in the buffer.
+                                string nextString = recvString.Substring(recvString.LastIndexOf((char)26) + 1);
+                                recvString = recvString.Substring(0, recvString.Length - nextString.Length);
                                 lock (Global.LockObj)
                                 {
                                     if (!string.IsNullOrEmpty(recvString))
@@ -176,7 +183,7 @@ namespace FlowCheckMac_Net4.Models
                                         Global.OriginContentString = recvString;
                                     }
                                 }
-                                Global.stringBuffer.Clear();
+                                Global.stringBuffer.Clear().Append(nextString);
                             }
                             _waitEvent.WaitOne(200);
                         }
@@ -203,8 +210,15 @@ namespace FlowCheckMac_Net4.Models
             if (_taskRecv != null)
             {
                 // Blocks the caller until the loop observes cancellation, which takes at most one
-                // pending wait.
-                _taskRecv.Wait();
+                // pending wait. A loop that already ended on an error, such as the device being
+                // unplugged, has nothing left to wait for; the port is still closed below.
+                try
+                {
+                    _taskRecv.Wait();
+                }
+                catch (AggregateException)
+                {
+                }
                 _taskRecv = null;
             }
             // Close is safe to call when Start failed before opening, thanks to the IsOpen and
