@@ -619,7 +619,7 @@ namespace FlowCheckMac_Net4
                                 // as a self-contained block and parsed alone; otherwise the block
                                 // is joined with the next one. An empty first line has already
                                 // been skipped above, so aRs[0][0] has a character to read.
-                                if ((aRs[0].IndexOf('?') == -1 && !int.TryParse(aRs[0][0].ToString(), out int index)))
+                                if (aRs[0].IndexOf('?') == -1 && !int.TryParse(aRs[0][0].ToString(), out int index))
                                 {
                                     for (int idx = 0; idx < aRs.Length; idx++)
                                     {
@@ -637,7 +637,7 @@ namespace FlowCheckMac_Net4
                                         // A line starting with '?' or a digit is read as the
                                         // clock; Trim('?') removes leading and trailing '?' only,
                                         // so "?12:00?" gives "12:00".
-                                        if (strtemp.IndexOf('?') == 0 || int.TryParse(strtemp[0].ToString().ToString(), out int vi))//时间（时钟）显示
+                                        if (strtemp.IndexOf('?') == 0 || int.TryParse(strtemp[0].ToString(), out int vi))//时间（时钟）显示
                                         {
                                             model.Time = strtemp.Trim('?');//时间（时钟）
                                         }
@@ -915,13 +915,13 @@ namespace FlowCheckMac_Net4
                     else
                     {
                         cb.SelectedIndex = 0;
-                        _comName = (e.Source as ComboBox).SelectedValue as string;
+                        _comName = cb.SelectedValue as string;
                     }
                 }
                 else
                 {
                     cb.SelectedIndex = 0;
-                    _comName = (e.Source as ComboBox).SelectedValue as string;
+                    _comName = cb.SelectedValue as string;
                 }
             }
 
@@ -967,7 +967,7 @@ namespace FlowCheckMac_Net4
                 else
                 {
                     cb.SelectedIndex = 0;
-                    _pt = (Parity)(e.Source as ComboBox).SelectedValue;
+                    _pt = (Parity)cb.SelectedValue;
                 }
             }
         }
@@ -1012,7 +1012,7 @@ namespace FlowCheckMac_Net4
                 else
                 {
                     cb.SelectedIndex = 0;
-                    _sbs = (StopBits)(e.Source as ComboBox).SelectedValue;
+                    _sbs = (StopBits)cb.SelectedValue;
                 }
             }
         }
@@ -1039,7 +1039,7 @@ namespace FlowCheckMac_Net4
                 // failed try keeps the closed caption and the last working values.
                 if (IsOpen)
                 {
-                    (e.Source as Button).Content = (string)Global.LangsModel.Langs[25].Title;
+                    (e.Source as Button).Content = Global.LangsModel.Langs[25].Title;
                     INIOperator.WriteIniValue(_inisPath + "Set.ini", "COM", "Name", _comName);
                     INIOperator.WriteIniValue(_inisPath + "Set.ini", "COM", "BaudRate", BaudRate.ToString());
                     INIOperator.WriteIniValue(_inisPath + "Set.ini", "COM", "Parity", _pt.ToString());
@@ -1049,7 +1049,7 @@ namespace FlowCheckMac_Net4
             }
             else if ((string)(e.Source as Button).Content == Global.LangsModel.Langs[25].Title)
             {
-                (e.Source as Button).Content = (string)Global.LangsModel.Langs[5].Title;
+                (e.Source as Button).Content = Global.LangsModel.Langs[5].Title;
                 _community.Close();
                 IsOpen = false;
             }
