@@ -106,16 +106,16 @@ namespace FlowCheckMac_Net4.Models
         private List<FileInfo> GetFilesByDir(string path, string suffix)
         {
             DirectoryInfo directory = new DirectoryInfo(path);
-            FileInfo[] dirs = directory.GetFiles();
+            FileInfo[] files = directory.GetFiles();
             List<FileInfo> fileInfos = new List<FileInfo>();//只查询文件夹第一级文件夹
-            for (int i = 0; i < dirs.Length; i++)
+            for (int i = 0; i < files.Length; i++)
             {
-                string name = dirs[i].Name;
+                string name = files[i].Name;
                 // A name without a dot gives LastIndexOf -1, so the whole name is compared, e.g. a
                 // file named "lang" also matches.
                 if (name.Substring(name.LastIndexOf(".") + 1) == suffix)
                 {
-                    fileInfos.Add(dirs[i]);
+                    fileInfos.Add(files[i]);
                 }
             }
             return fileInfos;
